@@ -78,14 +78,14 @@ namespace MSI_AdminTool
                     Stage3.Visibility = Visibility.Visible;
                     _stage = Stage.Stage3;
                     break;
-                // Going back from Stage5 mirrors the forward route. Single PC returns to Stage1.
-                // Network settings return to Stage4, the folder page. Profile settings return to
-                // Stage3.
+                // Going back from Stage5 mirrors the forward route. Single PC returns to Stage2,
+                // the logins question. Network settings return to Stage4, the folder page. Profile
+                // settings return to Stage3.
                 case Stage.Stage5:
                     if (_mv.SinglePC)
                     {
-                        Stage1.Visibility = Visibility.Visible;
-                        _stage = Stage.Stage1;
+                        Stage2.Visibility = Visibility.Visible;
+                        _stage = Stage.Stage2;
                     }                       
                     else if (_mv.SettingsOnNetwork)
                     {
@@ -132,17 +132,13 @@ namespace MSI_AdminTool
             MSIAdminViewModel _mv = (MSIAdminViewModel)this.DataContext;
             switch (_stage)
             {
-                // A single computer goes straight to the product code page. The settings-location
-                // questions apply only to deployments on many computers.
+                // A single computer goes to the logins question (Stage2), then to the product code
+                // page. The settings-location questions apply only to deployments on many computers.
                 case Stage.Stage1:
                     if (_mv.SinglePC)
                     {
-                        Stage5.Visibility = Visibility.Visible;
-                        _stage = Stage.Stage5;
-
-                        // Configuring a single computer produces no installer package, so the
-                        // output-folder section of Stage5 is hidden. Going back shows it again.
-                        spDeployMSI.Visibility = Visibility.Collapsed;
+                        Stage2.Visibility = Visibility.Visible;
+                        _stage = Stage.Stage2;
                     }
                     else
                     {
@@ -153,6 +149,9 @@ namespace MSI_AdminTool
                 case Stage.Stage2:
                     Stage5.Visibility = Visibility.Visible;
                     _stage = Stage.Stage5;
+
+                    // Configuring a single computer produces no installer package, so the
+                    // output-folder section of Stage5 is hidden. Going back shows it again.
                     spDeployMSI.Visibility = Visibility.Collapsed;
                     break;
 
