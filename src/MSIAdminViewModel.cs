@@ -372,7 +372,7 @@ namespace MSI_AdminTool
                 writable = new UserFolderAccessRights(NetworkSettingsPath, false);
 
                 // Check ACCESS
-                if (!System.IO.Directory.Exists(NetworkSettingsPath) && writable.canWrite())
+                if (!System.IO.Directory.Exists(NetworkSettingsPath) || !writable.canWrite())
                 {
                     _success = false;
                     System.Windows.MessageBox.Show("Access denied to :\n\"" + NetworkSettingsPath + "\n Please ensure that this folder has read/write permissions.", "Read&Write Multi-User Setup");
