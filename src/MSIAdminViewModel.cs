@@ -31,6 +31,9 @@ namespace MSI_AdminTool
 
         private string ProgramDataSettingsPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Jalnetro\\ReadAndWrite\\User Management";
 
+        // NetworkSettingsPath as CreateNetworkFolders last left it, so that a retry does not add ReadAndWrite again.
+        private string NetworkFoldersPath;
+
         #endregion Definitions
 
         public MSIAdminViewModel()
@@ -323,7 +326,10 @@ namespace MSI_AdminTool
 
                 try
                 {
-                    NetworkSettingsPath = System.IO.Path.Combine(NetworkSettingsPath, "ReadAndWrite");
+                    if (NetworkSettingsPath != NetworkFoldersPath)
+                    {
+                        NetworkSettingsPath = System.IO.Path.Combine(NetworkSettingsPath, "ReadAndWrite");
+                    }
 
                     if (!System.IO.Directory.Exists(NetworkSettingsPath))
                     {
@@ -347,6 +353,8 @@ namespace MSI_AdminTool
                         if (DriveInfo != null) DriveInfo.Dispose();
                     }
                 }
+
+                NetworkFoldersPath = NetworkSettingsPath;
 
                 // Create Admin folder
 
