@@ -459,6 +459,10 @@ namespace MSI_AdminTool
             catch (Exception)
             {
             }
+            finally
+            {
+                if (hklm != null) hklm.Close();
+            }
         }
 
         private void GrantAccess(string fullPath)
