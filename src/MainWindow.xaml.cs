@@ -39,6 +39,7 @@ namespace MSI_AdminTool
             {
                 _mv.NetworkSettingsPath = fbd.SelectedPath;
             }
+            fbd.Dispose();
         }
 
         private void BrowseButton1_Click(object sender, RoutedEventArgs e)
@@ -49,6 +50,7 @@ namespace MSI_AdminTool
             {
                 _mv.OutputMSIPath = fbd.SelectedPath;
             }
+            fbd.Dispose();
         }
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
