@@ -637,7 +637,10 @@ namespace MSI_AdminTool
 
             #endregion UniqueLoginNo
 
-            AddProductCodeToReg();
+            if (AddProductCodeToReg() == false)
+            {
+                return false;
+            }
 
             return true;
         }
