@@ -70,7 +70,7 @@ namespace MSI_AdminTool
 
                 try
                 {
-                    System.IO.File.Copy(System.IO.Path.Combine(new string[] { _path }), System.IO.Path.Combine(new string[] { dest }), true);
+                    System.IO.File.Copy(System.IO.Path.Combine(_path), System.IO.Path.Combine(dest), true);
 
                     Thread.Sleep(2000);
                 }
@@ -96,7 +96,7 @@ namespace MSI_AdminTool
                     if (!ProductName.Equals("Read&Write Config"))
                     {
                         System.Windows.MessageBox.Show("You are not connected to Deploy MSI.", "Connection Error");
-                        System.IO.File.Delete(System.IO.Path.Combine(new string[] { dest }));
+                        System.IO.File.Delete(System.IO.Path.Combine(dest));
                         return false;
                     }
 
