@@ -345,7 +345,7 @@ namespace MSI_AdminTool
                     {
                         if (DriveInfo != null)
                         {
-                            NetworkSettingsPath = DriveInfo.GetValue("RemotePath").ToString() + NetworkSettingsPath.Remove(0, 2).ToString();
+                            NetworkSettingsPath = DriveInfo.GetValue("RemotePath").ToString() + NetworkSettingsPath.Remove(0, 2);
                         }
                     }
                     finally
@@ -432,7 +432,7 @@ namespace MSI_AdminTool
                     if (Directory.Exists(installPath.ToString()))
                     {
                         // ROOT
-                        foreach (var file in System.IO.Directory.GetFiles(source.ToString(), "*.*", System.IO.SearchOption.TopDirectoryOnly))
+                        foreach (var file in System.IO.Directory.GetFiles(source, "*.*", System.IO.SearchOption.TopDirectoryOnly))
                         {
                             string _file = System.IO.Path.GetFileName(file);
 
@@ -442,7 +442,7 @@ namespace MSI_AdminTool
                         // DEFAULT
                         source = installPath.ToString() + @"\Locale\" + locale + @"\LocalAdmin\Default";
 
-                        foreach (var file in System.IO.Directory.GetFiles(source.ToString(), "*.*", System.IO.SearchOption.TopDirectoryOnly))
+                        foreach (var file in System.IO.Directory.GetFiles(source, "*.*", System.IO.SearchOption.TopDirectoryOnly))
                         {
                             string _file = System.IO.Path.GetFileName(file);
 
